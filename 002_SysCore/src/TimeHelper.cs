@@ -19,7 +19,7 @@ namespace SysCore
             }
             if (range.Equals("week"))
             {
-                dtime_1 = today.AddDays(1 - Convert.ToInt32(today.DayOfWeek.ToString("d"))); //start_day
+                dtime_1 = today.AddDays(-((Convert.ToInt32(today.DayOfWeek.ToString("d")) + 6) % 7)); //start_day: the Monday, also for a Sunday
                 dtime_2 = dtime_1.AddDays(6);//end_day
  
             }
