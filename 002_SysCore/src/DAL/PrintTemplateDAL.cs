@@ -18,8 +18,8 @@ namespace SysCore.DAL
         /// <param name="m"></param>
         public void Add(PrintTemplate m)
         {
-            string s_sql = @"insert System_PrintTemplate(module,template_name,is_system,grf_file)
-                           select @module,@template_name,@is_system,@grf_file";
+            string s_sql = @"insert System_PrintTemplate(module,template_name,is_system,grf_file,sql_where)
+                           select @module,@template_name,@is_system,@grf_file,@sql_where";
             SqlParameter[] arrParams ={ 
                                          new SqlParameter("@module",m.module),
                                          new SqlParameter("@template_name",m.template_name),
