@@ -68,6 +68,7 @@ namespace Sys.Tests
                 Assert.Equal(new[] { "page3", "page2" }, Column(dt, "username"));
                 Assert.Equal(new[] { "启用", "停用" }, Column(dt, "status_name"));
                 Assert.Equal(5, members.GetList_TotalNumbers(pg));
+                Assert.Throws<System.Data.SqlClient.SqlException>(() => members.GetList(pg, "status_name"));
             });
         }
 
