@@ -192,7 +192,7 @@ namespace SqlServerStandIn
                 && values.All(v => DateTime.TryParse(Convert.ToString(v, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out unused)))
                 return 'd';
             if (values.Count == 0)
-                return declared.Contains("INT") ? 'i' : Regex.IsMatch(declared, "REAL|FLOA|DOUB|DEC|NUM|MONEY") ? 'f' : 's';
+                return declared.Contains("INT") ? 'i' : 's';
             if (values.All(v => v is long))
                 return values.All(v => (long)v >= int.MinValue && (long)v <= int.MaxValue) ? 'i' : 'l';
             return values.All(v => v is long || v is double) ? 'f' : 's';

@@ -176,8 +176,7 @@ namespace SqlServerStandIn
                     if (type == 0x26) value = length == 1 ? m[p] : length == 2 ? BitConverter.ToInt16(m, p) : length == 4 ? BitConverter.ToInt32(m, p) : BitConverter.ToInt64(m, p);
                     else if (type == 0x68) value = m[p] != 0 ? 1L : 0L;
                     else if (type == 0x6D) value = length == 4 ? BitConverter.ToSingle(m, p) : BitConverter.ToDouble(m, p);
-                    else value = Text(length == 8 ? Epoch.AddDays(BitConverter.ToInt32(m, p)).AddTicks((long)Math.Round(BitConverter.ToUInt32(m, p + 4) * (TimeSpan.TicksPerSecond / 300.0)))
-                                                  : Epoch.AddDays(BitConverter.ToUInt16(m, p)).AddMinutes(BitConverter.ToUInt16(m, p + 2)));
+                    else value = Text(Epoch.AddDays(BitConverter.ToInt32(m, p)).AddTicks((long)Math.Round(BitConverter.ToUInt32(m, p + 4) * (TimeSpan.TicksPerSecond / 300.0))));
                     p += length;
                     return value;
                 case 0x6A: case 0x6C:  // DECIMALN, NUMERICN

@@ -19,7 +19,6 @@ namespace Sys.Tests
         public AuthTests(Web web)
         {
             this.web = web;
-            web.Develop(true);
         }
 
         // A member with one grant of its own and one through a role, logged in; returns its uid.

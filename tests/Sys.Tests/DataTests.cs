@@ -17,7 +17,6 @@ namespace Sys.Tests
         public DataTests(Web web)
         {
             this.web = web;
-            web.Develop(true);
         }
 
         [Fact]
@@ -44,41 +43,33 @@ namespace Sys.Tests
         [Fact]
         public void OnlineUsersDAL_keeps_one_record_a_user_and_CheckUserOut_kicks_a_user_whose_record_is_gone()
         {
-            web.Develop(false);
-            try
+            string output = web.RunOutsideDevelopMode(() =>
             {
-                string output = web.Run(() =>
-                {
-                    HttpContext.Current.Session["db_id"] = "1";
-                    var online = new OnlineUsersDAL();
-                    int count = online.GetOnlineUserCount();
-                    online.Add(new OnlineUsers { u_id = 9100, ip = "host-a" });
-                    online.Add(new OnlineUsers { u_id = 9100, ip = "host-b" });
-                    Assert.Equal(count + 1, online.GetOnlineUserCount());
-                    int id = online.GetOnlineIDByUserID(9100);
-                    OnlineUsers m = online.Get(id);
-                    Assert.Equal("host-b", m.ip);
-                    Assert.True((DateTime.Now - m.login_date).Duration() < TimeSpan.FromMinutes(10));
-                    m.login_date = new DateTime(2026, 12, 1, 8, 30, 0);
-                    online.Update(m);
-                    Assert.Equal(new DateTime(2026, 12, 1, 8, 30, 0), online.Get(id).login_date);
-                    var pg = new Hashtable { { "order_field", "order by ou_id" }, { "page", "1" }, { "page_size", "10" }, { "sql_end", "and u_id=9100" } };
-                    Assert.Equal(new[] { "host-b" }, MemberTests.Column(online.GetList(pg, "ou_id,ip"), "ip"));
-                    Assert.Equal(1, online.GetList_TotalNumbers(pg));
-                    Assert.Contains(id.ToString(), MemberTests.Column(online.GetListAll(), "ou_id"));
+                HttpContext.Current.Session["db_id"] = "1";
+                var online = new OnlineUsersDAL();
+                int count = online.GetOnlineUserCount();
+                online.Add(new OnlineUsers { u_id = 9100, ip = "host-a" });
+                online.Add(new OnlineUsers { u_id = 9100, ip = "host-b" });
+                Assert.Equal(count + 1, online.GetOnlineUserCount());
+                int id = online.GetOnlineIDByUserID(9100);
+                OnlineUsers m = online.Get(id);
+                Assert.Equal("host-b", m.ip);
+                Assert.True((DateTime.Now - m.login_date).Duration() < TimeSpan.FromMinutes(10));
+                m.login_date = new DateTime(2026, 12, 1, 8, 30, 0);
+                online.Update(m);
+                Assert.Equal(new DateTime(2026, 12, 1, 8, 30, 0), online.Get(id).login_date);
+                var pg = new Hashtable { { "order_field", "order by ou_id" }, { "page", "1" }, { "page_size", "10" }, { "sql_end", "and u_id=9100" } };
+                Assert.Equal(new[] { "host-b" }, MemberTests.Column(online.GetList(pg, "ou_id,ip"), "ip"));
+                Assert.Equal(1, online.GetList_TotalNumbers(pg));
+                Assert.Contains(id.ToString(), MemberTests.Column(online.GetListAll(), "ou_id"));
 
-                    HttpContext.Current.Session["online_id"] = id;
-                    online.CheckUserOut();
-                    online.Delete(id);
-                    Assert.False(online.CheckExist(9100));
-                    online.CheckUserOut();
-                });
-                Assert.Equal("<script type='text/javascript'>alert('当前用户已在别处登陆，您被踢出！');top.location='/';</script>", output);
-            }
-            finally
-            {
-                web.Develop(true);
-            }
+                HttpContext.Current.Session["online_id"] = id;
+                online.CheckUserOut();
+                online.Delete(id);
+                Assert.False(online.CheckExist(9100));
+                online.CheckUserOut();
+            });
+            Assert.Equal("<script type='text/javascript'>alert('当前用户已在别处登陆，您被踢出！');top.location='/';</script>", output);
         }
 
         [Fact]

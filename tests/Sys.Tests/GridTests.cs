@@ -15,7 +15,6 @@ namespace Sys.Tests
         public GridTests(Web web)
         {
             this.web = web;
-            web.Develop(true);
         }
 
         [Fact]

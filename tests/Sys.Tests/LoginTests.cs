@@ -18,7 +18,6 @@ namespace Sys.Tests
         public LoginTests(Web web)
         {
             this.web = web;
-            web.Develop(true);
         }
 
         [Fact]
@@ -59,19 +58,11 @@ namespace Sys.Tests
         [Fact]
         public void Login_outside_develop_mode_is_refused_by_the_licence_check_on_the_shipped_serial()
         {
-            web.Develop(false);
-            try
+            web.RunOutsideDevelopMode(() =>
             {
-                web.Run(() =>
-                {
-                    Assert.Equal("序列号不正确，请重新进行授权！", new XLogin().Login("1", "admin", "admin", "2026-12-13"));
-                    Assert.Null(HttpContext.Current.Session["online_id"]);
-                });
-            }
-            finally
-            {
-                web.Develop(true);
-            }
+                Assert.Equal("序列号不正确，请重新进行授权！", new XLogin().Login("1", "admin", "admin", "2026-12-13"));
+                Assert.Null(HttpContext.Current.Session["online_id"]);
+            });
         }
 
         [Fact]
@@ -107,19 +98,11 @@ namespace Sys.Tests
                 Assert.Equal("Info", user.nickname);
                 Assert.Equal("2026-02-28", user.GetSearchBeginDate());
             });
-            web.Develop(false);
-            try
+            web.RunOutsideDevelopMode(() =>
             {
-                web.Run(() =>
-                {
-                    Assert.False(new DevelopModel().CheckIsDevelopModel());
-                    Assert.Null(new LoginInfo().username);
-                });
-            }
-            finally
-            {
-                web.Develop(true);
-            }
+                Assert.False(new DevelopModel().CheckIsDevelopModel());
+                Assert.Null(new LoginInfo().username);
+            });
         }
 
         [Fact]

@@ -16,7 +16,6 @@ namespace Sys.Tests
         public MemberTests(Web web)
         {
             this.web = web;
-            web.Develop(true);
         }
 
         internal static string[] Column(DataTable dt, string column) => dt.Rows.Cast<DataRow>().Select(r => r[column].ToString()).ToArray();

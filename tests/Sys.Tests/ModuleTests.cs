@@ -24,7 +24,6 @@ namespace Sys.Tests
         public ModuleTests(Web web)
         {
             this.web = web;
-            web.Develop(true);
         }
 
         static void AddModule(string category, string code, string name, int sort, string auth_code, string img, string url, string flow_url) =>
@@ -64,28 +63,20 @@ namespace Sys.Tests
         [Fact]
         public void SystemModule_lists_only_the_licensed_top_modules_outside_develop_mode_and_checks_the_host_in_it()
         {
-            web.Develop(false);
-            try
+            web.RunOutsideDevelopMode(() =>
             {
-                web.Run(() =>
-                {
-                    HttpContext.Current.Session["db_id"] = "1";
-                    AddModule("", "TopSale", "销售", 1, "Sale", "", "", "");
-                    AddModule("", "TopStock", "库存", 2, "Stock", "", "", "");
-                    new OnlineUsersDAL().Add(new OnlineUsers { u_id = 1, ip = "local" });
-                    HttpContext.Current.Session["online_id"] = new OnlineUsersDAL().GetOnlineIDByUserID(1);
-                    HttpContext.Current.Session["uid"] = 1;
-                    HttpContext.Current.Session["username"] = HttpContext.Current.Session["nickname"] = "admin";
-                    HttpContext.Current.Session["login_date"] = "2026-12-13";
-                    HttpContext.Current.Session["rights_modules"] = "TopSale,SaleOrder";
-                    Assert.Equal("<li><a href=\"javascript:window.location = 'ModuleLeft.aspx?category=TopSale';\"><div class='div_module_name'><span class='span_module_name'>销售</span></div></a></li>\n",
-                                 new SystemModule().LoadModule(""));
-                });
-            }
-            finally
-            {
-                web.Develop(true);
-            }
+                HttpContext.Current.Session["db_id"] = "1";
+                AddModule("", "TopSale", "销售", 1, "Sale", "", "", "");
+                AddModule("", "TopStock", "库存", 2, "Stock", "", "", "");
+                new OnlineUsersDAL().Add(new OnlineUsers { u_id = 1, ip = "local" });
+                HttpContext.Current.Session["online_id"] = new OnlineUsersDAL().GetOnlineIDByUserID(1);
+                HttpContext.Current.Session["uid"] = 1;
+                HttpContext.Current.Session["username"] = HttpContext.Current.Session["nickname"] = "admin";
+                HttpContext.Current.Session["login_date"] = "2026-12-13";
+                HttpContext.Current.Session["rights_modules"] = "TopSale,SaleOrder";
+                Assert.Equal("<li><a href=\"javascript:window.location = 'ModuleLeft.aspx?category=TopSale';\"><div class='div_module_name'><span class='span_module_name'>销售</span></div></a></li>\n",
+                             new SystemModule().LoadModule(""));
+            });
             string output = web.Run(() => new SystemModule().LoadModule(""), "http://example.com/ModuleLeft.aspx?category=");
             Assert.Equal("<script>alert('开发者模式下只允许通过localhost或127.0.0.1访问!');</script>", output);
         }

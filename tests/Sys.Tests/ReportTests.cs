@@ -15,7 +15,6 @@ namespace Sys.Tests
         public ReportTests(Web web)
         {
             this.web = web;
-            web.Develop(true);
         }
 
         [Fact]

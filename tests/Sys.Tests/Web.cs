@@ -40,6 +40,7 @@ namespace Sys.Tests
             server = Start(standIn, "--data " + data + " --port 0");
             string port = server.StandardOutput.ReadLine().Split(',')[1];
             Setting("App_Data/site.xml", "db_ip", "127.0.0.1," + port);
+            Develop(true);
 
             host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", Root);
         }
@@ -63,7 +64,21 @@ namespace Sys.Tests
             doc.Save(path);
         }
 
-        public void Develop(bool on) => Setting("System/Config/DevelopModel.xml", "develop_model", on ? "True" : "False");
+        void Develop(bool on) => Setting("System/Config/DevelopModel.xml", "develop_model", on ? "True" : "False");
+
+        /// <summary>Runs body with develop_model False, as a site runs outside develop mode, then turns it back on.</summary>
+        public string RunOutsideDevelopMode(Action body)
+        {
+            Develop(false);
+            try
+            {
+                return Run(body);
+            }
+            finally
+            {
+                Develop(true);
+            }
+        }
 
         /// <summary>Runs body as a page would, in a request for url with a fresh session; returns what it wrote.</summary>
         public string Run(Action body, string url = "http://localhost/Default.aspx") => host.Run(body, url);
