@@ -123,6 +123,8 @@ namespace SqlServerStandIn
                         return results;
                     }
                     if (catalog.Equals("master", StringComparison.OrdinalIgnoreCase)) ListCatalogs();
+                    if (Regex.IsMatch(sql, @"\brow_number\s*\(\s*\)\s*over\s*\(\s*\)", RegexOptions.IgnoreCase))
+                        throw new InvalidOperationException("The function 'ROW_NUMBER' must have an OVER clause with ORDER BY.");
                     using (var cmd = conn.CreateCommand())
                     {
                         cmd.CommandText = Catalogs.Rewrite(sql);

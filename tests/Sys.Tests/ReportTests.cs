@@ -36,6 +36,8 @@ namespace Sys.Tests
                 var pg = new Hashtable { { "order_field", "order by xr_id; delete System_XReport" }, { "page", "1" }, { "page_size", "10" }, { "sql_end", "and module_code='R_Sale'" } };
                 Assert.Equal(new[] { "销售报表" }, MemberTests.Column(reports.GetList(pg, "xr_id,module_name"), "module_name"));
                 Assert.Equal(1, reports.GetList_TotalNumbers(pg));
+                pg["order_field"] = "";
+                Assert.Equal(new[] { "销售报表" }, MemberTests.Column(reports.GetList(pg, "xr_id,module_name"), "module_name"));
                 reports.Delete(id);
                 Assert.False(reports.CheckExist("R_Sale"));
             });
@@ -54,6 +56,7 @@ namespace Sys.Tests
                 DataTable dt = filters.GetList(pg, "xf_id,xf_code");
                 Assert.Equal(new[] { "customer", "goods" }, MemberTests.Column(dt, "xf_code"));
                 Assert.Equal(2, filters.GetList_TotalNumbers(pg));
+                Assert.Equal(new[] { "customer", "goods" }, MemberTests.Column(filters.GetList(new Hashtable { { "order_field", "" } }, "xf_id,xf_code"), "xf_code"));
                 XReportFilter goods = filters.Get((int)dt.Rows[1]["xf_id"]);
                 goods.xf_name = "货品";
                 filters.Update(goods);

@@ -86,7 +86,7 @@ namespace SysReport.DAL
         public DataTable GetList(Hashtable pg, string sql_select_field)
         {
             string order_field = pg["order_field"].ToString();
-            if (!Regex.IsMatch(order_field, @"^[\w\s,\.\[\]]*$"))
+            if (!Regex.IsMatch(order_field, @"^[\w\s,\.\[\]]+$"))
                 order_field = "order by xf_id";
             pg["order_field"] = order_field;
             string sql = @"select ROW_NUMBER() OVER(@order_field) AS row_num,@sql_select_field 
