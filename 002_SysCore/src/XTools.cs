@@ -228,8 +228,8 @@ namespace SysCore
             if(hour.Length==1) hour="0"+hour;
             string timestr=nowTime.Year+month+day+hour;//年月日时
 
-            Random random = new Random();
-            int randomValue = random.Next(100000, 999999);
+            Random random = new Random(Guid.NewGuid().GetHashCode());
+            int randomValue = random.Next((int)Math.Pow(10, ran_size - 1), (int)Math.Pow(10, ran_size));
             return timestr+"_"+randomValue.ToString();
         }
 

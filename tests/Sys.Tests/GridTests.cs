@@ -43,6 +43,18 @@ namespace Sys.Tests
                 Assert.Equal("<iframe frameborder='0' id='frame_grid' src='Grid.aspx?x=1' style='border:0px;width:100%;height:98%' scrolling='no'></iframe>",
                              grid.CreateGridFrame("Grid.aspx?x=1"));
             }, "http://localhost/Grid.aspx?kw=a&page=2");
+
+            web.Run(() =>
+            {
+                var grid = new AWGridFun();
+                grid.SetColumn("路径", "");
+                var dt = new DataTable();
+                dt.Columns.Add("path");
+                dt.Rows.Add(@"C:\temp");
+                string grid_object = grid.MakeGridObject(dt, 1, 20, 1);
+                Assert.Contains("var pg_url = '/Grid.aspx?kw=o\\u0027neil&PagerQueryString=YES';\n", grid_object);
+                Assert.Contains("var aw_myData = [[\"C:\\\\temp\"]];\n", grid_object);
+            }, "http://localhost/Grid.aspx?kw=o'neil");
         }
 
         [Fact]
@@ -85,6 +97,11 @@ namespace Sys.Tests
                              search.CreateSearchJSON(dt));
                 Assert.Equal("{\"page\":null,\"total\":6,\"records\":\"6\",\"rows\":[]}", search.CreateSearchJSON(dt.Clone()));
                 Assert.Equal("<li onclick=\"pick('qian')\">钱一</li>\n<li onclick=\"pick('qianer')\">钱二</li>\n", search.CreateMSearchList(dt, "pick"));
+                dt.Rows.Clear();
+                dt.Rows.Add("o'neil", "Tom \"T\" C:\\temp");
+                Assert.Equal("{\"page\":null,\"total\":6,\"records\":\"6\",\"rows\":[{\"username\":\"o\\u0027neil\",\"nickname\":\"Tom \\\"T\\\" C:\\\\temp\"}]}",
+                             search.CreateSearchJSON(dt));
+                Assert.Equal("<li onclick=\"pick('o\\u0027neil')\">Tom &quot;T&quot; C:\\temp</li>\n", search.CreateMSearchList(dt, "pick"));
             });
         }
 

@@ -40,6 +40,7 @@ namespace Sys.Tests
             Assert.False(XTools.IsPositiveInt("x"));
             Assert.Equal("2026-03-04", XTools.DateTimeToStandard(new DateTime(2026, 3, 4, 23, 59, 0)));
             Assert.Matches(@"^\d{10}_\d{6}$", XTools.GetRandom(6));
+            Assert.Matches(@"^\d{10}_\d{4}$", XTools.GetRandom(4));
 
             Assert.Equal(DateTime.MinValue, XTools.DBNullToTime(DBNull.Value));
             Assert.Equal(new DateTime(2026, 1, 2), XTools.DBNullToTime("2026-01-02"));

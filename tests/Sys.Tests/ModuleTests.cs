@@ -76,6 +76,7 @@ namespace Sys.Tests
                 HttpContext.Current.Session["rights_modules"] = "TopSale,SaleOrder";
                 Assert.Equal("<li><a href=\"javascript:window.location = 'ModuleLeft.aspx?category=TopSale';\"><div class='div_module_name'><span class='span_module_name'>销售</span></div></a></li>\n",
                              new SystemModule().LoadModule(""));
+                Assert.Equal(new SystemModule().LoadModule(""), new SystemModule().LoadModule(null));
             });
             string output = web.Run(() => new SystemModule().LoadModule(""), "http://example.com/ModuleLeft.aspx?category=");
             Assert.Equal("<script>alert('开发者模式下只允许通过localhost或127.0.0.1访问!');</script>", output);
@@ -168,6 +169,18 @@ namespace Sys.Tests
                 Assert.StartsWith("\nvar goods_name = $('#goods_name').val();//名称(品名)\nvar qty = $('#qty').val();//数量\n", (string)script["Script_GetInput"]);
                 Assert.StartsWith("goods_name=EmptyToNull(goods_name);\nqty=EmptyToNull(qty);\n", (string)script["Script_GetInput_ToNull"]);
                 Assert.Equal("goods_name:'\" + goods_name + \"',qty:'\" + qty + \"',price:'\" + price + \"',in_date:'\" + in_date + \"'", script["Script_SaveJSON"]);
+
+                foreach (ModuleFormat memo in new[] { Format(205, "DeliveryDate", "交货期", "交货期", 1, 80, 1, 0, "", "", "text", ""),
+                                                      Format(206, "remark", "备注", "备注", 2, 200, 1, 0, "", "", "textarea", "") })
+                {
+                    memo.module = "Memo";
+                    formats.AddModuleFormat(memo);
+                }
+                var memo_ui = new InputUI();
+                string memo_fields = "";
+                designer.CreateInput("Memo", ref memo_ui, ref memo_fields, new { DeliveryDate = "Tom's 月底", remark = "3 < 5" });
+                Assert.Contains("id='DeliveryDate' value='Tom&#39;s 月底' style='width:80px;' readonly='readonly' />", memo_ui.CreateUI());
+                Assert.Contains("<textarea class='edit_text_box' id='remark' style='width:200px;height:80px;' readonly='readonly' >3 &lt; 5</textarea>", memo_ui.CreateUI());
             });
         }
 

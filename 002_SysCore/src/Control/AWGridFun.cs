@@ -153,6 +153,7 @@ namespace SysCore.Control
                     str = str.Replace("'", "‘");
                     //解决双引号问题
                     str = str.Replace("\"", "“");
+                    str = HttpUtility.JavaScriptStringEncode(str);
 
                     str_row += "\"" + str + "\",";
 
@@ -225,7 +226,7 @@ namespace SysCore.Control
                 "var pg_total_page_count = " + ph.GetPageNumbers() + ";\n" +
                 "var pg_total_record_count = " + ph.GetTotalRecords() + ";\n" +
                 "var pg_page_size = " + ph.GetPageSize() + ";\n" +
-                "var pg_url = '" + url + "';\n" +
+                "var pg_url = '" + HttpUtility.JavaScriptStringEncode(url) + "';\n" +
                 "var aw_colCount =" + GetColCount() + ";\n" +
                 "var aw_rs_count=" + j + " " + row_count_plus_str + ";\n" +
                 "var aw_myColumns = [" + GetColumns() + "];\n" +

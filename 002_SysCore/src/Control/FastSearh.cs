@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Web;
 
 namespace SysCore.Control
 {
@@ -22,7 +23,7 @@ namespace SysCore.Control
                     //列名 
                     string column_name = dccs[i].ColumnName;
                     //行数据
-                    string str = dr[i].ToString();
+                    string str = HttpUtility.JavaScriptStringEncode(dr[i].ToString());
                     str_row += "\"" + column_name + "\":\"" + str + "\",";
                 }
                 str_row = str_row.Substring(0, str_row.Length - 1);
@@ -47,14 +48,14 @@ namespace SysCore.Control
             {//循环表数据
 
                 string t1=dr[0].ToString();
-                jsAction = service+"('" + t1 + "')";
+                jsAction = service+"('" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(t1)) + "')";
 
                 //这里开始
                 myData += "<li onclick=\"" + jsAction + "\">";
                 //显示文本
                 string t2 = dr[1].ToString();
 
-                myData += t2 + "</li>\n";
+                myData += HttpUtility.HtmlEncode(t2) + "</li>\n";
 
             }//end表循环
 

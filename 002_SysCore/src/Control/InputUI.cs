@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using SysCore.Model;
 
 namespace SysCore.Control
@@ -45,7 +46,7 @@ namespace SysCore.Control
 
                     if (box.type.Equals("text"))
                     {
-                        str_input = "<input type='text' class='edit_text_box' id='" + box.id + "' value='" + box.value + "' " + div_style + str_readonly + "/>";
+                        str_input = "<input type='text' class='edit_text_box' id='" + box.id + "' value='" + HttpUtility.HtmlAttributeEncode(box.value) + "' " + div_style + str_readonly + "/>";
                     }
 
                     if (box.type.Equals("list"))
@@ -55,12 +56,12 @@ namespace SysCore.Control
 
                     if (box.type.Equals("date"))
                     {
-                        str_input = "<input type='text' class='edit_text_box' id='" + box.id + "' value='" + box.value + "' " + div_style + str_readonly + " onclick='ShowDateControl()' />";
+                        str_input = "<input type='text' class='edit_text_box' id='" + box.id + "' value='" + HttpUtility.HtmlAttributeEncode(box.value) + "' " + div_style + str_readonly + " onclick='ShowDateControl()' />";
                     }
 
                     if (box.type.Equals("textarea"))
                     {
-                        str_input = "<textarea class='edit_text_box' id='" + box.id + "' " + div_style + ">" + box.value + "</textarea>";
+                        str_input = "<textarea class='edit_text_box' id='" + box.id + "' " + div_style + str_readonly + ">" + HttpUtility.HtmlEncode(box.value) + "</textarea>";
                     }
 
                     //判断是否需要下拉按钮

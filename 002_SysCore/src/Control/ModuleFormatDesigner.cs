@@ -148,7 +148,7 @@ namespace SysCore.Control
                     }
                 }
                 sql_select_field = sql_select_field.Substring(0, sql_select_field.Length - 1);
-                field_for_export = field_for_export.Substring(0, field_for_export.Length - 1);
+                field_for_export = field_for_export.TrimEnd(',');
                 last_row_info = "0,"+last_row_info;
                 last_row_info = last_row_info.Substring(0, last_row_info.Length - 1);
             }
@@ -207,7 +207,7 @@ namespace SysCore.Control
                     if (obj_value != null)
                     {
                         val = Convert.ToString(obj_value);
-                        string typeName = obj.GetType().GetProperty(txt_val).ToString();
+                        string typeName = obj.GetType().GetProperty(txt_val).PropertyType.ToString();
                         // 如果是日期类型，传入的是日期对象，需要把它转换成日期格式，如果从数据库取出是null，需处理一下
                         if (typeName.LastIndexOf("Date") > -1)
                         {

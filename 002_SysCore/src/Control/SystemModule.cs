@@ -27,7 +27,7 @@ namespace SysCore.Control
 
 
             string default_condition = " and module_code!='Phone' and isnull(category,'')='" + (category == null ? null : category.Replace("'", "''")) + "' ";
-            if (category.Equals(""))
+            if (category == null || category.Equals(""))
             {
                 
                 bool is_dev_model = new SysCore.Function.DevelopModel().CheckIsDevelopModel(); ;
