@@ -207,7 +207,7 @@ namespace SysCore.Control
                     if (obj_value != null)
                     {
                         val = Convert.ToString(obj_value);
-                        string typeName = obj.GetType().GetProperty(txt_val).PropertyType.ToString();
+                        string typeName = columnPropertyInfo.PropertyType.ToString();
                         // 如果是日期类型，传入的是日期对象，需要把它转换成日期格式，如果从数据库取出是null，需处理一下
                         if (typeName.LastIndexOf("Date") > -1)
                         {
